@@ -211,7 +211,7 @@ namespace KNmDemanBD.Tests
         }
 
         [Fact]
-        public void AfterServerRestartAsCallsAndEjecutarSQLLogInAgainWhileGenericReportsInactivity()
+        public void AfterServerRestartAsCallsAndEjecutarSQLRepeatTheLoginWhileGenericReportsInactivity()
         {
             LogIn();
             object parameters = DBNull.Value;
@@ -220,6 +220,17 @@ namespace KNmDemanBD.Tests
             Assert.Equal(new byte[0], deman.AS_GetRecords("Clientes", -1, out _, 0, "", ref parameters, ref ownerData));
             RestartServer();
             Assert.Equal(0, deman.EjecutarSQL(new object[] { "select 1" }, out _, out _));
+            DemandService.Users["ana"] = "cambiada";
+            RestartServer();
+            try
+            {
+                COMException refused = Assert.Throws<COMException>(() => deman.AS_GetRecords("Clientes", -1, out _, 0, "", ref parameters, ref ownerData));
+                Assert.StartsWith("Usuario o contraseña no válidos", refused.Message);
+            }
+            finally
+            {
+                DemandService.Users["ana"] = "clave1";
+            }
             RestartServer();
             COMException error = Assert.Throws<COMException>(() => deman.Generic(new object[] { "x" }, out _));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", error.Message);
