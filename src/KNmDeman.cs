@@ -498,10 +498,10 @@ namespace KNmDemanBD
             // call. The service contract requires a session, so the new channel must log in again
             // before any call is retried.
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returning 1 counts as a failed re-login here. The service's error text
-            // is raised as a COM error, so the retried call never runs on a channel that is not
-            // logged in.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // Any ProgramLogin result other than 1 counts as a failed re-login here. The service's
+            // error text is raised as a COM error, so the retried call never runs on a channel that
+            // is not logged in.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -514,8 +514,10 @@ namespace KNmDemanBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replacing the channel does not close the previous one. Every call needs a channel
-            // set by this method first, otherwise com is null.
+            // The previous channel, often faulted, is aborted before it is replaced. Every call
+            // needs a channel set by this method first, otherwise com is null.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IDemandService>(valueA, valueB).Channel;
 
         }

@@ -49,7 +49,7 @@ namespace KNmDemanBD.Tests
         void LogIn()
         {
             Connect();
-            Assert.Equal(0, deman.ProgramLogin(new object[] { "ana", "clave1" }, out _, out _));
+            Assert.Equal(1, deman.ProgramLogin(new object[] { "ana", "clave1" }, out _, out _));
         }
 
         void RestartServer()
@@ -69,7 +69,7 @@ namespace KNmDemanBD.Tests
         public void ProgramLoginLogsInWithAGivenPair()
         {
             Connect();
-            Assert.Equal(0, deman.ProgramLogin(new object[] { "ana", "clave1" }, out object dataOut, out string error));
+            Assert.Equal(1, deman.ProgramLogin(new object[] { "ana", "clave1" }, out object dataOut, out string error));
             Assert.Equal(new object[] { "ana" }, dataOut);
             Assert.Equal("", error);
         }
@@ -170,10 +170,10 @@ namespace KNmDemanBD.Tests
         }
 
         [Fact]
-        public void RefusedLoginReturnsOneWithTheServersText()
+        public void RefusedLoginReturnsZeroWithTheServersText()
         {
             Connect();
-            Assert.Equal(1, deman.ProgramLogin(new object[] { "ana", "otra" }, out _, out string error));
+            Assert.Equal(0, deman.ProgramLogin(new object[] { "ana", "otra" }, out _, out string error));
             Assert.StartsWith("Usuario o contraseña no válidos", error);
         }
 

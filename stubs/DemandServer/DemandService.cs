@@ -57,11 +57,11 @@ namespace DemandServer
                 user = name;
                 pDataOUT = new object[] { user };
                 pStError = "";
-                return 0;
+                return 1;
             }
             pDataOUT = new object[0];
             pStError = "Usuario o contraseña no válidos: " + name;
-            return 1;
+            return 0;
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
