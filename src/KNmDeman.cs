@@ -41,7 +41,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // After a lost connection the channel is rebuilt and logged in again, then the
                 // call is repeated once. A second failure inside this handler is not caught here
@@ -50,7 +50,7 @@ namespace KNmDemanBD
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
-            catch (System.TimeoutException ex)
+            catch (System.TimeoutException)
             {
                 // Timeouts get the same single reconnect and retry as lost connections. Other AS_
                 // methods instead report the inactivity message on a timeout.
@@ -85,14 +85,14 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
                 Params = "";
                 return obj;
             }
-            catch (System.TimeoutException ex)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
@@ -119,7 +119,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, l_data);
@@ -146,7 +146,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -171,7 +171,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -196,7 +196,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
@@ -441,7 +441,7 @@ namespace KNmDemanBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // EjecutarSQL is the only non-AS_ method that reconnects and retries once on a
                 // lost connection or timeout.
@@ -451,7 +451,7 @@ namespace KNmDemanBD
                 pDataOUT = pDataOUT_;
                 return l_int;
             }
-            catch (System.TimeoutException ex)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object[] pDataIN_ = (object[])pDataIN;
