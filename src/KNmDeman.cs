@@ -16,12 +16,12 @@ namespace KNmDemanBD
     [ProgId("KNmDemanBD.KNmDeman")]
     public class KNmDeman : IKNmDeman, Midas.IAppServer, IDisposable
     {
-        IDemandService com;
+        IDemandService channel;
         /// <summary>
         /// This inactivity message is what COM callers see on timeouts and on connection failures
         /// that are not retried.
         /// </summary>
-        readonly string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        readonly string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
@@ -32,7 +32,7 @@ namespace KNmDemanBD
         {
             try
             {
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull, so the COM caller receives an empty variant
                 // instead of a null reference.
                 return obj == null ? System.DBNull.Value : obj;
@@ -47,7 +47,7 @@ namespace KNmDemanBD
                 // call is repeated once. A second failure inside this handler is not caught here
                 // and reaches the COM caller unchanged.
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
             catch (System.TimeoutException)
@@ -55,7 +55,7 @@ namespace KNmDemanBD
                 // Timeouts get the same single reconnect and retry as lost connections. Other AS_
                 // methods instead report the inactivity message on a timeout.
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
             catch (Exception ex)
@@ -75,7 +75,7 @@ namespace KNmDemanBD
             object[] l_params = Params is object[] & !(Params is System.DBNull) ? (object[])Params : new object[] { Params };
             try
             {
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
                 // The caller's Params is always reset to an empty string after a call succeeds.
                 // Any values the service returns in l_params are not passed back.
                 Params = "";
@@ -88,14 +88,14 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
                 Params = "";
                 return obj;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -113,7 +113,7 @@ namespace KNmDemanBD
             object[] l_data = !(Data is System.DBNull) ? (object[])Data : new object[] { "" };
             try
             {
-                return com.AS_DataRequest(ProviderName, l_data);
+                return channel.AS_DataRequest(ProviderName, l_data);
             }
             catch (FaultException ex)
             {
@@ -122,13 +122,13 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, l_data);
+                return channel.AS_DataRequest(ProviderName, l_data);
             }
             catch (System.TimeoutException ex)
             {
                 // Timeouts are not retried here. The caller gets the exception type name followed
                 // by the inactivity message.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -140,7 +140,7 @@ namespace KNmDemanBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -149,11 +149,11 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -165,7 +165,7 @@ namespace KNmDemanBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -174,11 +174,11 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -190,7 +190,7 @@ namespace KNmDemanBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
             }
             catch (FaultException ex)
             {
@@ -199,11 +199,11 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -215,7 +215,7 @@ namespace KNmDemanBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -229,7 +229,7 @@ namespace KNmDemanBD
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -246,7 +246,7 @@ namespace KNmDemanBD
                 // cast replaces the saved one.
                 g_data_in = p_data_in;
                 object[] data_in = (object[])p_data_in;
-                int x = com.ProgramLogin(data_in, out object[] data_out, out p_txtError);
+                int x = channel.ProgramLogin(data_in, out object[] data_out, out p_txtError);
                 p_data_out = data_out;
                 return x;
             }
@@ -281,7 +281,7 @@ namespace KNmDemanBD
             object[] l_entrada = pDataIN is System.DBNull ? new object[] { "" } : (object[])pDataIN;
             try
             {
-                int x = com.Generic(l_entrada, out object[] pDatos_Salida);
+                int x = channel.Generic(l_entrada, out object[] pDatos_Salida);
                 pDataOUT = pDatos_Salida;
                 return x;
             }
@@ -291,11 +291,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -307,7 +307,7 @@ namespace KNmDemanBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -315,11 +315,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -331,7 +331,7 @@ namespace KNmDemanBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -339,11 +339,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -356,7 +356,7 @@ namespace KNmDemanBD
             try
             {
                 object[] l_arregloProgramas = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(l_arregloProgramas, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOut_);
+                channel.BuscarPathProgramaArreglo(l_arregloProgramas, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOut_);
                 pDataOUT = pDataOut_;
             }
             catch (FaultException ex)
@@ -365,11 +365,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -382,7 +382,7 @@ namespace KNmDemanBD
             try
             {
                 object[] l_entrada = (object[])pDataIN;
-                int x = com.GenerarRMT(l_entrada);
+                int x = channel.GenerarRMT(l_entrada);
                 return x;
             }
             catch (FaultException ex)
@@ -391,11 +391,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -408,7 +408,7 @@ namespace KNmDemanBD
             try
             {
                 object[] l_entrada = (object[])pDataIN;
-                com.AsignaEmpresa(l_entrada);
+                channel.AsignaEmpresa(l_entrada);
             }
             catch (FaultException ex)
             {
@@ -416,11 +416,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -433,7 +433,7 @@ namespace KNmDemanBD
             try
             {
                 object[] pDataIN_ = (object[])pDataIN;
-                int l_int = com.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
+                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return l_int;
             }
@@ -447,7 +447,7 @@ namespace KNmDemanBD
                 // lost connection or timeout.
                 InicializaServer();
                 object[] pDataIN_ = (object[])pDataIN;
-                int l_int = com.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
+                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return l_int;
             }
@@ -455,7 +455,7 @@ namespace KNmDemanBD
             {
                 InicializaServer();
                 object[] pDataIN_ = (object[])pDataIN;
-                int l_int = com.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
+                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return l_int;
             }
@@ -470,7 +470,7 @@ namespace KNmDemanBD
             try
             {
                 object[] l_data_in = (object[])pDataIn;
-                int l_int = com.DiviPol(l_data_in, out object[] pDataOUT_, out pStError);
+                int l_int = channel.DiviPol(l_data_in, out object[] pDataOUT_, out pStError);
                 pDataOut = pDataOUT_;
                 return l_int;
             }
@@ -480,11 +480,11 @@ namespace KNmDemanBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -515,23 +515,23 @@ namespace KNmDemanBD
             g_valueA = valueA;
             g_valueB = valueB;
             // The previous channel, often faulted, is aborted before it is replaced. Every call
-            // needs a channel set by this method first, otherwise com is null.
-            if (com != null)
-                ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IDemandService>(valueA, valueB).Channel;
+            // needs a channel set by this method first, otherwise channel is null.
+            if (channel != null)
+                ((IClientChannel)channel).Abort();
+            channel = new ServiceWrapper<IDemandService>(valueA, valueB).Channel;
 
         }
 
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
                 // A faulted WCF channel cannot be closed cleanly, so it is aborted instead. Any
                 // other channel is closed normally.
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)channel).Close();
             }
 
         }
