@@ -245,10 +245,9 @@ namespace KNmDemanBD
                 // after a reconnect. It is stored before the cast, so even an input that fails the
                 // cast replaces the saved one.
                 g_data_in = p_data_in;
-                object[] data_in = (object[])p_data_in;
-                int x = channel.ProgramLogin(data_in, out object[] data_out, out p_txtError);
-                p_data_out = data_out;
-                return x;
+                int l_result = channel.ProgramLogin((object[])p_data_in, out object[] l_data_out, out p_txtError);
+                p_data_out = l_data_out;
+                return l_result;
             }
             catch (FaultException ex)
             {
@@ -281,9 +280,9 @@ namespace KNmDemanBD
             object[] l_entrada = pDataIN is System.DBNull ? new object[] { "" } : (object[])pDataIN;
             try
             {
-                int x = channel.Generic(l_entrada, out object[] pDatos_Salida);
-                pDataOUT = pDatos_Salida;
-                return x;
+                int l_result = channel.Generic(l_entrada, out object[] l_data_out);
+                pDataOUT = l_data_out;
+                return l_result;
             }
             catch (FaultException ex)
             {
@@ -355,9 +354,8 @@ namespace KNmDemanBD
         {
             try
             {
-                object[] l_arregloProgramas = (object[])pArrPrograma;
-                channel.BuscarPathProgramaArreglo(l_arregloProgramas, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOut_);
-                pDataOUT = pDataOut_;
+                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] l_data_out);
+                pDataOUT = l_data_out;
             }
             catch (FaultException ex)
             {
@@ -381,9 +379,7 @@ namespace KNmDemanBD
         {
             try
             {
-                object[] l_entrada = (object[])pDataIN;
-                int x = channel.GenerarRMT(l_entrada);
-                return x;
+                return channel.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -407,8 +403,7 @@ namespace KNmDemanBD
         {
             try
             {
-                object[] l_entrada = (object[])pDataIN;
-                channel.AsignaEmpresa(l_entrada);
+                channel.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -432,10 +427,9 @@ namespace KNmDemanBD
         {
             try
             {
-                object[] pDataIN_ = (object[])pDataIN;
-                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
-                pDataOUT = pDataOUT_;
-                return l_int;
+                int l_result = channel.EjecutarSQL((object[])pDataIN, out object[] l_data_out, out pStError);
+                pDataOUT = l_data_out;
+                return l_result;
             }
             catch (FaultException ex)
             {
@@ -446,18 +440,16 @@ namespace KNmDemanBD
                 // EjecutarSQL is the only non-AS_ method that reconnects and retries once on a
                 // lost connection or timeout.
                 InicializaServer();
-                object[] pDataIN_ = (object[])pDataIN;
-                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
-                pDataOUT = pDataOUT_;
-                return l_int;
+                int l_result = channel.EjecutarSQL((object[])pDataIN, out object[] l_data_out, out pStError);
+                pDataOUT = l_data_out;
+                return l_result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object[] pDataIN_ = (object[])pDataIN;
-                int l_int = channel.EjecutarSQL(pDataIN_, out object[] pDataOUT_, out pStError);
-                pDataOUT = pDataOUT_;
-                return l_int;
+                int l_result = channel.EjecutarSQL((object[])pDataIN, out object[] l_data_out, out pStError);
+                pDataOUT = l_data_out;
+                return l_result;
             }
             catch (Exception ex)
             {
@@ -469,10 +461,9 @@ namespace KNmDemanBD
         {
             try
             {
-                object[] l_data_in = (object[])pDataIn;
-                int l_int = channel.DiviPol(l_data_in, out object[] pDataOUT_, out pStError);
-                pDataOut = pDataOUT_;
-                return l_int;
+                int l_result = channel.DiviPol((object[])pDataIn, out object[] l_data_out, out pStError);
+                pDataOut = l_data_out;
+                return l_result;
             }
             catch (FaultException ex)
             {
