@@ -70,9 +70,8 @@ namespace KNmDemanBD
             if (CommandText == null) { CommandText = ""; }
             if (Params is System.DBNull) { Params = ""; }
             // A single non-array parameter is wrapped in a one-element array, because the contract
-            // takes object[]. The DBNull test can never be true here, since DBNull was already
-            // replaced on the line above.
-            object[] l_params = Params is object[] & !(Params is System.DBNull) ? (object[])Params : new object[] { Params };
+            // takes object[].
+            object[] l_params = Params is object[] ? (object[])Params : new object[] { Params };
             try
             {
                 object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
