@@ -487,7 +487,7 @@ namespace KNmDemanBD
             // This rebuilds the channel from the address values saved by the last Set_Appserver
             // call. The service contract requires a session, so the new channel must log in again
             // before any call is retried.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Any ProgramLogin result other than 1 counts as a failed re-login here. The service's
             // error text is raised as a COM error, so the retried call never runs on a channel that
             // is not logged in.
@@ -498,12 +498,12 @@ namespace KNmDemanBD
         }
 
 
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             // The previous channel, often faulted, is aborted before it is replaced. Every call
             // needs a channel set by this method first, otherwise channel is null.
             if (channel != null)
