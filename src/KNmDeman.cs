@@ -189,7 +189,7 @@ namespace KNmDemanBD
         {
             try
             {
-                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -198,7 +198,7 @@ namespace KNmDemanBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref  OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException ex)
             {
